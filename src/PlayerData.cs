@@ -1,0 +1,188 @@
+using UnityEngine;
+using UnityEngine.Networking;
+using System.Linq;
+
+public class PlayerData : NetworkBehaviour
+{
+    public const int kInvalidId = -1;
+
+
+    [SyncVar]
+    public int m_ID = kInvalidId;
+    [SyncVar]
+    public float m_Health;
+    [SyncVar]
+    public string m_PlayerName;
+
+    private Game m_Game;
+    private Pattern m_SpellSource;
+    private const float kCooldown = 5;
+    private float m_Cooldown;
+    
+    void Awake()
+    {
+        tag = "PlayerData";
+
+        m_Game = FindObjectOfType<Game>();
+        m_SpellSource = Camera.main.GetComponent<Pattern>();
+
+    }
+
+    void Start()
+    {
+        Match.instance.RegisterNewPlayer(this);
+
+        if(isLocalPlayer)
+        {
+            CmdSetName(System.Environment.UserName);
+        }
+    }
+
+    [Command]
+    private void CmdSetName(string name)
+    {
+        m_PlayerName = name;
+    }
+
+    [Command]
+    private void CmdSend(ClientComandEnum command, int targetID)
+    {
+        if(!System.Enum.IsDefined(typeof(ClientComandEnum), command)) return;
+
+        if((command == ClientComandEnum.HealOpponent || command == ClientComandEnum.DoOpponentDamage)
+            && !Match.instance.m_Players.ContainsKey(targetID))
+        {
+            return;
+        }
+
+        targetID = HandleSpellEffects(command, m_ID, targetID);
+
+        RpcHandleCmdOnClient(command, m_ID, targetID);
+    }
+
+
+    [ClientRpc]
+    public void RpcHandleCmdOnClient(ClientComandEnum command, int casterID, int targetID)
+    {
+        PlayerSpellCasterDrawer.instance.DrawSpellOnPlayer(command, casterID, targetID);
+    }
+
+    int HandleSpellEffects(ClientComandEnum command, int casterID, int targetID)
+    {
+        int numberOfPlayers = Match.instance.m_Players.Count;
+        int randomTarget;
+
+        switch (command)
+        {
+            case ClientComandEnum.HealMyself:
+                var selfDataHealing = Match.instance.m_Players[casterID];
+                selfDataHealing.m_Health += 1;
+                break;
+            case ClientComandEnum.HealRandomOpponent:
+                if (numberOfPlayers == 1) break;
+                    
+                randomTarget = (int)Mathf.Floor(Random.value * numberOfPlayers);
+                while (randomTarget == casterID || randomTarget == numberOfPlayers )
+                {
+                    randomTarget = (int)Mathf.Floor(Random.value * numberOfPlayers);
+                }
+                var targetDataHealing = Match.instance.m_Players[randomTarget];
+                targetDataHealing.m_Health += 1;
+                return randomTarget;
+            case ClientComandEnum.HealOpponent:
+                if(numberOfPlayers == 1) break;
+
+                PlayerData opponentDataHealing = Match.instance.m_Players[targetID];
+                opponentDataHealing.m_Health += 1;
+                break;
+            case ClientComandEnum.TakeDamage:
+                PlayerData selfData = Match.instance.m_Players[casterID];
+                selfData.m_Health -= 2;
+                break;
+            case ClientComandEnum.DoRandomOpponentDamage:
+                if (numberOfPlayers == 1) break;
+                    
+                randomTarget = (int)Mathf.Floor(Random.value * numberOfPlayers);
+                while (randomTarget == casterID || randomTarget == numberOfPlayers)
+                {
+                    randomTarget = (int)Mathf.Floor(Random.value * numberOfPlayers);
+                }
+                PlayerData targetData = Match.instance.m_Players[randomTarget];
+                targetData.m_Health -= 2;
+                return randomTarget;
+            case ClientComandEnum.DoOpponentDamage:
+                if (numberOfPlayers == 1) break;
+                    
+                var adjustOpponent = Match.instance.m_Players[targetID];
+                adjustOpponent.m_Health -= 2;
+                return targetID;
+            case ClientComandEnum.DoDamageAllOpponents:
+                var allPlayers = Match.instance.m_Players;
+                for (int i = 0; i < allPlayers.Count; i++)
+                {
+                    if(i != casterID)
+                    {
+                        PlayerData tmpPlayer = allPlayers[i];
+                        tmpPlayer.m_Health -= 1;
+                    }
+                }
+                break;
+            default:
+                Debug.LogError("No such spell/command. Repot a bug please");
+                break;
+        }
+        return targetID;
+    }
+
+
+    [ClientRpc]
+    public void RpcHandleGameStateSwitch(Game.State state)
+    {
+        HandleGameStateSwitch(state);
+    }
+
+    public void HandleGameStateSwitch(Game.State state)
+    {
+        if(state == Game.State.Game)
+        {
+            m_Game.BeginGame();
+        }
+    }
+
+
+    void Update()
+    {
+        if(!isLocalPlayer) return;
+
+        m_Cooldown -= Time.deltaTime;
+
+        if(m_Cooldown > 0) return;
+
+        m_Cooldown = kCooldown;
+        
+        var spells = m_SpellSource.GetSpells();
+        
+        foreach(var i in spells)
+        {
+            var opponents = Match.instance.GetAllRemotePlayers(this).ToArray();
+
+            int opponent = Random.Range(0, opponents.Length);
+
+            CmdSend(i, opponents[opponent].m_ID);
+        }
+    }
+
+    void OnGUI()
+    {
+        if(!isLocalPlayer) return;
+
+        GUILayout.Label(string.Format("Local player id: {0} name: {1}", (int)m_ID, m_PlayerName));
+        GUILayout.Label(string.Format("Health: {0}", m_Health));
+        GUILayout.Label(string.Format("Cooldown: {0}", m_Cooldown));
+    }
+
+    public float getCooldown()
+    {
+        return m_Cooldown;
+    }
+}

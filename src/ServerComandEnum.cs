@@ -1,0 +1,9 @@
+/// <summary>
+/// Effect kinds the server applies, heal or damage only.
+/// </summary>
+public enum ServerComandEnum
+    {
+        Heal, 
+        Damage
+
+    };
