@@ -194,6 +194,8 @@ public class Match : NetworkManager
         m_EnteredGame = false;
         m_EnteredGameDelay = 30;
 
+        m_Game.EndGame();
+
         SceneManager.LoadScene("Welcome");
     }
 }

@@ -164,8 +164,8 @@ public class SwipeVisualizerScript : MonoBehaviour {
 			prevPosition[fingerId] = Vector2.zero;
 			OnTouchEnded(fingerId, new Vector2(Input.mousePosition.x - prevPosition[fingerId].x, Input.mousePosition.y -prevPosition[fingerId].y));
 		}
-		prevPosition[fingerId].x = prevPosition[fingerId].x;
-		prevPosition[fingerId].y = prevPosition[fingerId].y;
+		prevPosition[fingerId].x = Input.mousePosition.x;
+		prevPosition[fingerId].y = Input.mousePosition.y;
 	}
 
 	
