@@ -133,7 +133,6 @@ namespace UnityEngine
     public struct RaycastHit2D
     {
         public Collider2D collider;
-        public float distance;
     }
 
     public static class Physics2D
@@ -168,12 +167,16 @@ namespace UnityEngine
         // The closest box along the ray; a box that holds the origin is hit at distance 0.
         public static RaycastHit2D Raycast(Vector2 origin, Vector2 direction)
         {
-            var hit = new RaycastHit2D { distance = float.PositiveInfinity };
+            var hit = new RaycastHit2D();
+            float closest = float.PositiveInfinity;
             foreach (var box in Boxes())
             {
                 var (enter, exit) = Cross(box, origin, direction.normalized);
-                if (exit >= 0 && enter <= exit && Math.Max(enter, 0) < hit.distance)
-                    hit = new RaycastHit2D { collider = box, distance = Math.Max(enter, 0) };
+                if (exit >= 0 && enter <= exit && Math.Max(enter, 0) < closest)
+                {
+                    hit.collider = box;
+                    closest = Math.Max(enter, 0);
+                }
             }
             return hit;
         }
@@ -182,7 +185,7 @@ namespace UnityEngine
         public static RaycastHit2D[] RaycastAll(Vector2 origin, Vector2 direction, float distance) =>
             Boxes().Select(box => (box, span: Cross(box, origin, direction.normalized)))
                    .Where(h => Math.Min(h.span.exit, distance) - Math.Max(h.span.enter, 0) > 1e-3f)
-                   .Select(h => new RaycastHit2D { collider = h.box, distance = Math.Max(h.span.enter, 0) })
+                   .Select(h => new RaycastHit2D { collider = h.box })
                    .ToArray();
     }
 }
