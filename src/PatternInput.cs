@@ -67,7 +67,7 @@ public class PatternInput : MonoBehaviour
     /// </summary>
     private void ProcessMouseClick()
     {
-        RaycastHit2D hit = Physics2D.Raycast(Camera.main.ScreenToWorldPoint(Input.mousePosition), lastColliderPosition);
+        RaycastHit2D hit = Physics2D.Raycast(Camera.main.ScreenToWorldPoint(Input.mousePosition), Vector2.zero);
         if (hit.collider != null)
         {
             // "Range" objects are not cells, so the raw cursor point is used instead.

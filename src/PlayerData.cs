@@ -18,6 +18,7 @@ public class PlayerData : NetworkBehaviour
     private Pattern m_SpellSource;
     private const float kCooldown = 5;
     private float m_Cooldown;
+    private float m_ServerCastTime = -kCooldown;
     
     void Awake()
     {
@@ -55,6 +56,14 @@ public class PlayerData : NetworkBehaviour
             return;
         }
 
+        // The server keeps the cooldown too. The spells of one tick arrive in the same frame, and one
+        // frame of slack covers the client counting its cooldown in whole frames.
+        if(Time.time != m_ServerCastTime)
+        {
+            if(Time.time - m_ServerCastTime < kCooldown - Time.deltaTime) return;
+            m_ServerCastTime = Time.time;
+        }
+
         targetID = HandleSpellEffects(command, m_ID, targetID);
 
         RpcHandleCmdOnClient(command, m_ID, targetID);
@@ -70,6 +79,9 @@ public class PlayerData : NetworkBehaviour
     int HandleSpellEffects(ClientComandEnum command, int casterID, int targetID)
     {
         int numberOfPlayers = Match.instance.m_Players.Count;
+        // Ids are connection ids, which need not run 0..n-1 once a player has left, so random picks
+        // go through this list.
+        var ids = Match.instance.m_Players.Keys.ToList();
         int randomTarget;
 
         switch (command)
@@ -82,10 +94,11 @@ public class PlayerData : NetworkBehaviour
                 if (numberOfPlayers == 1) break;
                     
                 randomTarget = (int)Mathf.Floor(Random.value * numberOfPlayers);
-                while (randomTarget == casterID || randomTarget == numberOfPlayers )
+                while (randomTarget == numberOfPlayers || ids[randomTarget] == casterID)
                 {
                     randomTarget = (int)Mathf.Floor(Random.value * numberOfPlayers);
                 }
+                randomTarget = ids[randomTarget];
                 var targetDataHealing = Match.instance.m_Players[randomTarget];
                 targetDataHealing.m_Health += 1;
                 return randomTarget;
@@ -103,10 +116,11 @@ public class PlayerData : NetworkBehaviour
                 if (numberOfPlayers == 1) break;
                     
                 randomTarget = (int)Mathf.Floor(Random.value * numberOfPlayers);
-                while (randomTarget == casterID || randomTarget == numberOfPlayers)
+                while (randomTarget == numberOfPlayers || ids[randomTarget] == casterID)
                 {
                     randomTarget = (int)Mathf.Floor(Random.value * numberOfPlayers);
                 }
+                randomTarget = ids[randomTarget];
                 PlayerData targetData = Match.instance.m_Players[randomTarget];
                 targetData.m_Health -= 2;
                 return randomTarget;
@@ -118,7 +132,7 @@ public class PlayerData : NetworkBehaviour
                 return targetID;
             case ClientComandEnum.DoDamageAllOpponents:
                 var allPlayers = Match.instance.m_Players;
-                for (int i = 0; i < allPlayers.Count; i++)
+                foreach (int i in allPlayers.Keys)
                 {
                     if(i != casterID)
                     {
@@ -168,7 +182,7 @@ public class PlayerData : NetworkBehaviour
 
             int opponent = Random.Range(0, opponents.Length);
 
-            CmdSend(i, opponents[opponent].m_ID);
+            CmdSend(i, opponents.Length > 0 ? opponents[opponent].m_ID : kInvalidId);
         }
     }
 

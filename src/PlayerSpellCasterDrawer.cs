@@ -177,6 +177,8 @@ public class PlayerSpellCasterDrawer : MonoBehaviour
 
         foreach (LocalPlayerRepr repr in targets)
         {
+            // A random spell cast with no opponent left has no target slot.
+            if (repr == null) continue;
             // Each target gets its own instance; the instance destroys itself after its lifetime.
             SpellEffectRepresentation targetEffect = Instantiate(effect).GetComponent<SpellEffectRepresentation>();
 

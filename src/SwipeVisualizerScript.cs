@@ -134,6 +134,7 @@ public class SwipeVisualizerScript : MonoBehaviour {
 			for(int i=disappearingIndexes.Count-1;i>=0;i--)
 			{
 				int index = disappearingIndexes[i];
+				Destroy(currTouch[index].GetComponent<MeshFilter>().mesh);
 				Destroy(currTouch[index]);
 				currTouch.RemoveAt(index);
 
@@ -202,7 +203,7 @@ public class SwipeVisualizerScript : MonoBehaviour {
 						triangles.Add(vertices.Count-3);
 					}
 					
-					vertices.Add(touchPos - tempDelta);
+					vertices.Add(touchPos - tempDelta*20);
 					if (vertices.Count >= 3)
 					{
 						triangles.Add(vertices.Count-1);

@@ -74,6 +74,8 @@ public class JobTests
         Host(0);
         Play("cell 3 4", "down 0", "cell 3 9", "up 0");
         Assert.Equal(6, Marked);
+        Play("cell 3 4", "down 0", "mouse 300 100", "up 0");
+        Assert.Equal(6, Marked);
         Assert.All(Enumerable.Range(4, 6), column => Assert.True(Grid[3][column]));
         var cells = Engine.Active().Select(o => o.GetComponent<BoxColliderDetect>()).Where(c => c != null).ToList();
         Assert.All(cells, c => Assert.Equal(c.isMarked(), c.GetComponent<MeshRenderer>().enabled));
@@ -115,6 +117,13 @@ public class JobTests
         Assert.Equal(100, Player(0).m_Health);
         Assert.Equal(3 * 100 - 2, Player(1).m_Health + Player(2).m_Health + Player(3).m_Health);
         Assert.True(PlayerSpellCasterDrawer.instance.myRepr.myAnimator.GetBool("Cast"));
+
+        // Alone, the spells that need no opponent still go: heal +1, hurt self -2.
+        Play("disconnect 1", "disconnect 2", "disconnect 3");
+        UntilTick();
+        Play("draw 0 0 0", "draw 1 0 10", "draw 3 10 0");
+        UntilTick();
+        Assert.Equal(99, Player(0).m_Health);
     }
 
     [Fact]

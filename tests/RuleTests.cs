@@ -46,21 +46,43 @@ public class RuleTests
     }
 
     [Fact]
-    public void ServerAppliesEachKindOfSpell()
+    public void ServerAppliesEachKindOfSpellOncePerCooldown()
     {
         Host(3);
         float[] Health() => Enumerable.Range(0, 4).Select(id => Player(id).m_Health).ToArray();
-        Play("cmd 1 CmdSend HealMyself 0", "cmd 1 CmdSend HealOpponent 2", "cmd 1 CmdSend DoOpponentDamage 3");
+        void Cast(string command) => Play("cmd 1 CmdSend " + command, "wait 5");
+        Cast("HealMyself 0");
+        Cast("HealOpponent 2");
+        Cast("DoOpponentDamage 3");
         Assert.Equal(new float[] { 100, 101, 101, 98 }, Health());
-        Play("cmd 1 CmdSend TakeDamage 0", "cmd 1 CmdSend DoDamageAllOpponents 0");
+        Cast("TakeDamage 0");
+        Cast("DoDamageAllOpponents 0");
         Assert.Equal(new float[] { 99, 99, 100, 97 }, Health());
 
         Play("cmd 1 CmdSend DoOpponentDamage 9", "cmd 1 CmdSend HealOpponent 9");
         Assert.Equal(new float[] { 99, 99, 100, 97 }, Health());
 
-        for (int i = 0; i < 20; i++) Play("cmd 1 CmdSend DoRandomOpponentDamage 0", "cmd 1 CmdSend HealRandomOpponent 0");
-        Assert.Equal(99, Player(1).m_Health);
-        Assert.Equal(99 + 100 + 97 - 20, Health().Sum() - 99);
+        Play("cmd 1 CmdSend HealMyself 0", "cmd 1 CmdSend HealMyself 0", "wait 5");
+        Assert.Equal(100, Player(1).m_Health);
+
+        for (int i = 0; i < 20; i++)
+        {
+            Cast("DoRandomOpponentDamage 0");
+            Cast("HealRandomOpponent 0");
+        }
+        Assert.Equal(100, Player(1).m_Health);
+        Assert.Equal(99 + 100 + 97 - 20, Health().Sum() - 100);
+
+        // Ids stay those of the connections once a player has left.
+        float others = Player(0).m_Health + Player(3).m_Health;
+        Play("disconnect 2");
+        Cast("DoDamageAllOpponents 0");
+        for (int i = 0; i < 10; i++)
+        {
+            Cast("DoRandomOpponentDamage 0");
+            Cast("HealRandomOpponent 0");
+        }
+        Assert.Equal(others - 2 - 10, Player(0).m_Health + Player(3).m_Health);
     }
 
     [Fact]

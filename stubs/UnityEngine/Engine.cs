@@ -202,6 +202,7 @@ namespace UnityEngine
     public static class Time
     {
         public static float deltaTime => 1 / 30f;
+        public static float time => (float)Engine.now;
     }
 
     public static class Screen

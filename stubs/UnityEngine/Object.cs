@@ -43,6 +43,8 @@ namespace UnityEngine
         // The object goes at the end of the frame.
         public static void Destroy(GameObject obj) => Engine.destroying.Add(obj);
 
+        public static void Destroy(Mesh mesh) => mesh.gone = true;
+
         public static void DontDestroyOnLoad(GameObject target) => target.kept = true;
 
         public static T FindObjectOfType<T>() where T : Component =>
