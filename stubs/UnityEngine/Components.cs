@@ -41,8 +41,6 @@ namespace UnityEngine
 
     public class Mesh : Object
     {
-        internal bool gone;
-        internal override bool destroyed => gone;
         public Vector3[] vertices = new Vector3[0];
         public int[] triangles = new int[0];
 

@@ -11,7 +11,8 @@ namespace UnityEngine
         public virtual string name { get; set; }
 
         // A destroyed object equals null and is false in `if (obj)`, as in the engine.
-        internal virtual bool destroyed => false;
+        internal bool gone;
+        internal virtual bool destroyed => gone;
 
         static bool IsNull(Object o) => ReferenceEquals(o, null) || o.destroyed;
         public static implicit operator bool(Object o) => !IsNull(o);
@@ -56,7 +57,7 @@ namespace UnityEngine
         public readonly List<Component> components = new List<Component>();
         public string tag = "Untagged";
         public bool activeSelf { get; internal set; } = true;
-        internal bool kept, prefab, gone;
+        internal bool kept, prefab;
 
         public GameObject(string name)
         {
@@ -66,7 +67,6 @@ namespace UnityEngine
         }
 
         public Transform transform { get; }
-        internal override bool destroyed => gone;
 
         public bool activeInHierarchy =>
             activeSelf && !gone && (transform.parent == null || transform.parent.gameObject.activeInHierarchy);
