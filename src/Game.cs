@@ -22,8 +22,8 @@ public class Game : MonoBehaviour
     {
         if(m_State == State.Lobby)
         {
-            var m = waitingInLobbyObject.GetComponentInChildren<Text>();
-            m.text = string.Format("{0}, waiting for players ({1}/{2})",
+            var label = waitingInLobbyObject.GetComponentInChildren<Text>();
+            label.text = string.Format("{0}, waiting for players ({1}/{2})",
                                         Match.instance.m_IsServer ? "Hosted" : "Joined",
                                         Match.instance.m_Players.Count,
                                         Match.kGameSize);

@@ -371,20 +371,20 @@ public class Pattern : MonoBehaviour
             {
                 for(int j=0; j <= size - spellSize; j++)
                 {
-                    bool illmatch = true;
+                    bool isMatch = true;
                     for (int spellX = 0; spellX < spellSize; spellX++)
                     {
                         for (int spellY = 0; spellY < spellSize; spellY++)
                         {
                             if (grid[i + spellX][j + spellY] != spellList[s][spellX][spellY])
-                                illmatch = false;
-                            if (!illmatch)
+                                isMatch = false;
+                            if (!isMatch)
                                 break;
                         }
-                        if (!illmatch)
+                        if (!isMatch)
                             break;
                     }
-                    if (illmatch)
+                    if (isMatch)
                     {
                         // A spell found at several positions is added once for each of them.
                         retVal.Add((ClientComandEnum)s);

@@ -26,10 +26,10 @@ public class PatternInput : MonoBehaviour
 
         // Takes the grid size from the Pattern on the main camera, so that both agree on the
         // dimensions.
-        Pattern temp = Camera.main.GetComponent<Pattern>();
-        if (temp != null)
+        Pattern cameraPattern = Camera.main.GetComponent<Pattern>();
+        if (cameraPattern != null)
         {
-            size = temp.size;
+            size = cameraPattern.size;
         }
         // The collider array has to be allocated before the colliders fill it.
         CreateLocalColliderBoard();

@@ -176,13 +176,13 @@ public class PlayerData : NetworkBehaviour
         
         var spells = m_SpellSource.GetSpells();
         
-        foreach(var i in spells)
+        foreach(var spell in spells)
         {
             var opponents = Match.instance.GetAllRemotePlayers(this).ToArray();
 
             int opponent = Random.Range(0, opponents.Length);
 
-            CmdSend(i, opponents.Length > 0 ? opponents[opponent].m_ID : kInvalidId);
+            CmdSend(spell, opponents.Length > 0 ? opponents[opponent].m_ID : kInvalidId);
         }
     }
 

@@ -62,7 +62,7 @@ public class PlayerSpellCasterDrawer : MonoBehaviour
             PlayerData p = Match.instance.m_LocalPlayer;
 
 
-            IEnumerable<PlayerData> x = Match.instance.GetAllRemotePlayers(p);
+            IEnumerable<PlayerData> remotePlayers = Match.instance.GetAllRemotePlayers(p);
 
             myRepr.owner = p;
             myRepr.enabled = true;
@@ -72,7 +72,7 @@ public class PlayerSpellCasterDrawer : MonoBehaviour
 
             // Without a remote list, not even the local slot is filled, yet drawing is still
             // enabled below.
-            if (x != null)
+            if (remotePlayers != null)
             {
 
                 myRepr.localID = p.m_ID;
@@ -89,7 +89,7 @@ public class PlayerSpellCasterDrawer : MonoBehaviour
                 playerSlots[spotNumber].localID = p.m_ID;
 
 
-                foreach (PlayerData player in x)
+                foreach (PlayerData player in remotePlayers)
                 {
                     spotNumber++;
 
@@ -100,7 +100,7 @@ public class PlayerSpellCasterDrawer : MonoBehaviour
                     playerSlots[spotNumber].localID = player.m_ID;
                 }
             }
-            Debug.Log("Starting game with  : " + spotNumber + " players op = " + (x == null ? 0 : x.ToList().Count));
+            Debug.Log("Starting game with  : " + spotNumber + " players op = " + (remotePlayers == null ? 0 : remotePlayers.ToList().Count));
 
         }
 

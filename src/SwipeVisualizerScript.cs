@@ -64,17 +64,17 @@ public class SwipeVisualizerScript : MonoBehaviour {
 	// Update is called once per frame
 	void Update () {
 		// Fades every stroke of every finger, including strokes that are no longer being drawn.
-		for(int kkkk=0;kkkk<swipeVisualizersTouches.Length;kkkk++)
+		for(int finger=0;finger<swipeVisualizersTouches.Length;finger++)
 		{
-			List<GameObject> currTouch = swipeVisualizersTouches[kkkk];
+			List<GameObject> currTouch = swipeVisualizersTouches[finger];
 			List<int> disappearingIndexes = new List<int>();
 			
-			for(int que=0;que<currTouch.Count;que++)
+			for(int stroke=0;stroke<currTouch.Count;stroke++)
 			{
-				GameObject    swipeVisualizer = currTouch[que];
+				GameObject    swipeVisualizer = currTouch[stroke];
 				Mesh           mesh           = swipeVisualizer.GetComponent<MeshFilter>().mesh;
-				List<Vector3> vertices        = verticesTouches[kkkk][que];
-				List<int>     triangles       = trianglesTouches[kkkk][que];
+				List<Vector3> vertices        = verticesTouches[finger][stroke];
+				List<int>     triangles       = trianglesTouches[finger][stroke];
 				List<int> removeList = new List<int>();
 				
 				// Vertices come in pairs, so p steps by two and p+1 is the partner of p.
@@ -123,9 +123,9 @@ public class SwipeVisualizerScript : MonoBehaviour {
 				{
 					// The last stroke of a finger that is still held stays alive even when empty,
 					// because new points are still being added to it.
-					if((que < currTouch.Count-1)||(!currTouchesIds.Contains(kkkk)))
+					if((stroke < currTouch.Count-1)||(!currTouchesIds.Contains(finger)))
 					{
-						disappearingIndexes.Add(que);
+						disappearingIndexes.Add(stroke);
 					}
 				}
 			}
@@ -138,8 +138,8 @@ public class SwipeVisualizerScript : MonoBehaviour {
 				Destroy(currTouch[index]);
 				currTouch.RemoveAt(index);
 
-				verticesTouches[kkkk].RemoveAt(index);
-				trianglesTouches[kkkk].RemoveAt(index);
+				verticesTouches[finger].RemoveAt(index);
+				trianglesTouches[finger].RemoveAt(index);
 			}
 
 		}
@@ -192,8 +192,8 @@ public class SwipeVisualizerScript : MonoBehaviour {
 				// Skips near-zero movement, which has no usable direction to normalize.
 				if (deltaPosition.magnitude > 0.01F)
 				{
-					Vector2 tempDelta = new Vector2(deltaPosition.normalized.y, -deltaPosition.normalized.x);
-					vertices.Add(touchPos + tempDelta*20);
+					Vector2 normal = new Vector2(deltaPosition.normalized.y, -deltaPosition.normalized.x);
+					vertices.Add(touchPos + normal*20);
 					// The first triangle needs three vertices, so the first pair of a stroke adds
 					// none.
 					if (vertices.Count >= 3)
@@ -203,7 +203,7 @@ public class SwipeVisualizerScript : MonoBehaviour {
 						triangles.Add(vertices.Count-3);
 					}
 					
-					vertices.Add(touchPos - tempDelta*20);
+					vertices.Add(touchPos - normal*20);
 					if (vertices.Count >= 3)
 					{
 						triangles.Add(vertices.Count-1);
