@@ -17,7 +17,7 @@ public class Match : NetworkManager
     public PlayerData m_LocalPlayer;
     private Game m_Game;
 
-    private readonly string kGameName = string.Format("Blood Magic (GGJ2016 Vilnius)");
+    private readonly string kGameName = "Blood Magic (GGJ2016 Vilnius)";
 
     public bool m_IsServer;
 
@@ -39,7 +39,7 @@ public class Match : NetworkManager
         m_Game = GetComponent<Game>();
 
         matchName = kGameName;
-        matchSize = (uint)kGameSize;
+        matchSize = kGameSize;
 
         StartMatchMaker();
         matchMaker.ListMatches(0, 20, kGameName, OnMatchList);
@@ -59,7 +59,7 @@ public class Match : NetworkManager
         if (matches.Count == 0)
         {
             Debug.Log("[Match] No matches found. Hosting.");
-            matchMaker.CreateMatch(kGameName, (uint)kGameSize, true, string.Empty, OnMatchCreate);
+            matchMaker.CreateMatch(kGameName, kGameSize, true, string.Empty, OnMatchCreate);
             m_IsServer = true;
         }
         else

@@ -87,8 +87,7 @@ public class PlayerData : NetworkBehaviour
         switch (command)
         {
             case ClientComandEnum.HealMyself:
-                var selfDataHealing = Match.instance.m_Players[casterID];
-                selfDataHealing.m_Health += 1;
+                Match.instance.m_Players[casterID].m_Health += 1;
                 break;
             case ClientComandEnum.HealRandomOpponent:
                 if (numberOfPlayers == 1) break;
@@ -99,18 +98,15 @@ public class PlayerData : NetworkBehaviour
                     randomTarget = (int)Mathf.Floor(Random.value * numberOfPlayers);
                 }
                 randomTarget = ids[randomTarget];
-                var targetDataHealing = Match.instance.m_Players[randomTarget];
-                targetDataHealing.m_Health += 1;
+                Match.instance.m_Players[randomTarget].m_Health += 1;
                 return randomTarget;
             case ClientComandEnum.HealOpponent:
                 if(numberOfPlayers == 1) break;
 
-                PlayerData opponentDataHealing = Match.instance.m_Players[targetID];
-                opponentDataHealing.m_Health += 1;
+                Match.instance.m_Players[targetID].m_Health += 1;
                 break;
             case ClientComandEnum.TakeDamage:
-                PlayerData selfData = Match.instance.m_Players[casterID];
-                selfData.m_Health -= 2;
+                Match.instance.m_Players[casterID].m_Health -= 2;
                 break;
             case ClientComandEnum.DoRandomOpponentDamage:
                 if (numberOfPlayers == 1) break;
@@ -121,14 +117,12 @@ public class PlayerData : NetworkBehaviour
                     randomTarget = (int)Mathf.Floor(Random.value * numberOfPlayers);
                 }
                 randomTarget = ids[randomTarget];
-                PlayerData targetData = Match.instance.m_Players[randomTarget];
-                targetData.m_Health -= 2;
+                Match.instance.m_Players[randomTarget].m_Health -= 2;
                 return randomTarget;
             case ClientComandEnum.DoOpponentDamage:
                 if (numberOfPlayers == 1) break;
                     
-                var adjustOpponent = Match.instance.m_Players[targetID];
-                adjustOpponent.m_Health -= 2;
+                Match.instance.m_Players[targetID].m_Health -= 2;
                 return targetID;
             case ClientComandEnum.DoDamageAllOpponents:
                 var allPlayers = Match.instance.m_Players;
@@ -136,8 +130,7 @@ public class PlayerData : NetworkBehaviour
                 {
                     if(i != casterID)
                     {
-                        PlayerData tmpPlayer = allPlayers[i];
-                        tmpPlayer.m_Health -= 1;
+                        allPlayers[i].m_Health -= 1;
                     }
                 }
                 break;
@@ -190,7 +183,7 @@ public class PlayerData : NetworkBehaviour
     {
         if(!isLocalPlayer) return;
 
-        GUILayout.Label(string.Format("Local player id: {0} name: {1}", (int)m_ID, m_PlayerName));
+        GUILayout.Label(string.Format("Local player id: {0} name: {1}", m_ID, m_PlayerName));
         GUILayout.Label(string.Format("Health: {0}", m_Health));
         GUILayout.Label(string.Format("Cooldown: {0}", m_Cooldown));
     }

@@ -132,7 +132,6 @@ public class PlayerSpellCasterDrawer : MonoBehaviour
                 // Every slot except the caster is hit, including slots never activated this match.
                 targets = playerSlots.
                  Where(p => p.localID != originNetID).
-                 ToList().
                  ToList();
 
                 effect = globalDamageSpellEffect;
